@@ -153,6 +153,19 @@ namespace LibCLR4
               IntPtr wParam,	// first message parameter
               IntPtr lParam	// second message parameter
             );
+
+        // kernel32's GetModuleFileName is not there under Mono: fills lpFilename with the
+        // running program's file path (hModule 0 is the program itself) as ASCII bytes and
+        // returns the number of bytes written.
+        public static int GetModuleFileName(IntPtr hModule, byte[] lpFilename, int nSize)
+        {
+            System.Reflection.Assembly asm = System.Reflection.Assembly.GetEntryAssembly();
+            string strPath = asm != null ? asm.Location : Process.GetCurrentProcess().MainModule.FileName;
+            byte[] arrPath = Encoding.ASCII.GetBytes(strPath);
+            int nLen = Math.Min(arrPath.Length, nSize);
+            Array.Copy(arrPath, lpFilename, nLen);
+            return nLen;
+        }
     }
 
 

@@ -7,6 +7,13 @@ using System.IO;
 
 namespace MyUtilSpace
 {
+    public enum CodeType
+    {
+        Type1,
+        V8,
+        V8s
+    }
+
     public class CoderDecoderClass
     {
         static int m_seedPlus = 5;

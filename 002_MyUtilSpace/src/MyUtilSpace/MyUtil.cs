@@ -7,11 +7,9 @@ using System.Collections;
 using System.Data.SqlClient;
 using System.IO;
 using Microsoft.Win32;
+using LibCLR4;
 using System.Resources;
 
-using MyDbConnUtil;
-using MyTableAdapter;
-using MyDbUtilSpace;
 using MyAppData;
 using System.Collections.Generic;
 

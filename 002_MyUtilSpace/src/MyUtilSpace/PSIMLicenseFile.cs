@@ -3,6 +3,12 @@ using System.Windows.Forms;
 
 namespace MyUtilSpace
 {
+	public enum VersionType
+	{
+		Standard,
+		Pro
+	}
+
 	/// <summary>
 	/// Reads and writes the binary licence file layouts ("E08.00", "E06.00") and the single-line
 	/// server licence text file.

@@ -598,6 +598,53 @@ namespace MyUtilSpace
 
     }
 
+    public class StringToStringDictionary :
+        System.Collections.DictionaryBase
+    {
+        public string this[string key]
+        {
+            get
+            {
+                return (string)Dictionary[key];
+            }
+            set
+            {
+                Dictionary[key] = value;
+            }
+        }
+
+        public System.Collections.ICollection Keys
+        {
+            get
+            {
+                return Dictionary.Keys;
+            }
+        }
+
+        public void Add(string key, string value)
+        {
+            Dictionary.Add(key, value);
+        }
+
+        public bool Contains(string key)
+        {
+            return Dictionary.Contains(key);
+        }
+
+        public void Remove(string key)
+        {
+            Dictionary.Remove(key);
+        }
+
+        protected override void OnValidate(System.Object key, System.Object value)
+        {
+            if (key.GetType() != System.Type.GetType("System.String"))
+                throw new System.ArgumentException("key must be of type String.", "key");
+            if (value != null && value.GetType() != System.Type.GetType("System.String"))
+                throw new System.ArgumentException("value must be of type String.", "value");
+        }
+    }
+
     public class SerialNumberUtils
     {
         public SerialNumberUtils()
