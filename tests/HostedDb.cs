@@ -9,20 +9,21 @@ namespace Tests
     static class HostedDb
     {
         public static readonly string m_strDataDir = Environment.GetEnvironmentVariable("HOSTED_DATA");
+        public static readonly int m_nPort = int.Parse(Environment.GetEnvironmentVariable("HOSTED_PORT"));
 
         static HostedDb()
         {
             UtilWeb.m_bUseProxy = true;
             UtilWeb.m_strProxyAddress = "127.0.0.1";
-            UtilWeb.m_nProxyPort = int.Parse(Environment.GetEnvironmentVariable("HOSTED_PORT"));
+            UtilWeb.m_nProxyPort = m_nPort;
             UtilWeb.m_strProxyUsername = "";
             UtilWeb.m_strProxyPassword = "";
         }
 
-        // A new database of its own for a test, made by the stand-in from the schema.
-        public static string NewDb()
+        // A new database of its own for a test (or the named one), made by the stand-in from the schema.
+        public static string NewDb(string strDb = null)
         {
-            string strDb = "T" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            strDb = strDb ?? "T" + Guid.NewGuid().ToString("N").Substring(0, 12);
             int nRows = 0;
             if (!UtilWeb.DoCommands(new string[0], strDb, "", ref nRows))
                 throw new Exception("the stand-in did not answer");

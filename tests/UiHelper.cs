@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -8,32 +9,44 @@ using Xunit;
 
 namespace Tests
 {
-    // Runs an action that may show modal message boxes, and closes each one it sees,
-    // so that no test leaves a message box open. Returns how many it closed.
     static class UiHelper
     {
-        public static int CloseMessageBoxes(Action action)
+        // Runs an action that may open modal dialogs or message boxes, and closes each one
+        // that opens meanwhile, so that no test leaves one open. Returns their type names.
+        public static List<string> CloseDialogs(Action action)
         {
-            int nClosed = 0;
+            var before = new HashSet<Form>(Application.OpenForms.Cast<Form>());
+            var closed = new List<string>();
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
                 foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
-                    if (f.GetType().Name.Contains("MessageBox"))
+                    if (!before.Contains(f) && f.GetType() != typeof(Form) && f.Visible)
                     {
+                        closed.Add(f.GetType().Name);
                         f.Close();
-                        nClosed++;
                     }
             };
             timer.Start();
             try { action(); }
             finally { timer.Stop(); timer.Dispose(); }
-            return nClosed;
+            return closed;
         }
 
         public static T Find<T>(Control parent, string strName) where T : Control
         {
             return (T)parent.Controls.Find(strName, true)[0];
+        }
+
+        public static void ClickHeader(ListView list, int nCol)
+        {
+            typeof(ListView).GetMethod("OnColumnClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(list, new object[] { new ColumnClickEventArgs(nCol) });
+        }
+
+        public static string[] Column(ListView list, int nCol)
+        {
+            return list.Items.Cast<ListViewItem>().Select(item => item.SubItems[nCol].Text).ToArray();
         }
     }
 }
