@@ -137,13 +137,12 @@ namespace Tests
         }
 
         // The connecting windows open now (another thread's may change the list meanwhile).
-        static int Connecting(bool bOnScreenOnly)
+        static Form[] Connecting()
         {
             while (true)
                 try
                 {
-                    return Application.OpenForms.Cast<Form>().Count(f => f.Visible && (!bOnScreenOnly || f.Left > -10000)
-                        && f.Text == "Connecting to the server...");
+                    return Application.OpenForms.Cast<Form>().Where(f => f.Text == "Connecting to the server...").ToArray();
                 }
                 catch (InvalidOperationException) { }
         }
@@ -157,13 +156,14 @@ namespace Tests
         [Fact]
         public void SecondThreadDialog_shows_the_connecting_window_hides_it_and_ends_it()
         {
-            int nAll = Connecting(false), nOnScreen = Connecting(true);
+            Form[] arrBefore = Connecting();
             var dlg = new SecondThreadDialog();
-            WaitFor(() => Connecting(true) == nOnScreen + 1);
+            Form form = null;
+            WaitFor(() => (form = Connecting().Except(arrBefore).FirstOrDefault()) != null && form.Visible && form.Left > -10000);
             dlg.HideConnectDlg();
-            WaitFor(() => Connecting(true) == nOnScreen);
+            WaitFor(() => form.Left < -10000);
             dlg.EndConnectDlg();
-            WaitFor(() => Connecting(false) <= nAll);
+            WaitFor(() => !Connecting().Contains(form));
         }
     }
 }

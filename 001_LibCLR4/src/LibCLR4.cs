@@ -160,7 +160,7 @@ namespace LibCLR4
         public static int GetModuleFileName(IntPtr hModule, byte[] lpFilename, int nSize)
         {
             System.Reflection.Assembly asm = System.Reflection.Assembly.GetEntryAssembly();
-            string strPath = asm != null ? asm.Location : Process.GetCurrentProcess().MainModule.FileName;
+            string strPath = asm != null ? asm.Location : Path.GetFullPath(Environment.GetCommandLineArgs()[0]);
             byte[] arrPath = Encoding.ASCII.GetBytes(strPath);
             int nLen = Math.Min(arrPath.Length, nSize);
             Array.Copy(arrPath, lpFilename, nLen);

@@ -1078,7 +1078,8 @@ namespace MyUtilSpace
                 i += strLastDataName.Length + strLastDataValue.Length + 2;
             }
 
-            char[] szBuffer = new char[i*3 + 5];
+            // An escaped character takes 3 characters (%XX), or 5 (%XXXX) after version 0.
+            char[] szBuffer = new char[i * (m_nVersion == 0 ? 3 : 5) + 5];
 
             int nBufferCtr = 0;
 

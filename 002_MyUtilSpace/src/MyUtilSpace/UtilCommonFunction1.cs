@@ -438,12 +438,12 @@ namespace MyUtilSpace
                         } while (nRow1 + 1 < objArrArr1.Count && cmp.Compare(((object[])objArrArr1[nRow1 + 1])[nCompareIndex1], obj2[nCompareIndex2]) == 0);
                     }
 
-                    if (nRow2 + 1 < objArrArr2.Count && cmp.Compare(obj1[nCompareIndex1], (object[])objArrArr2[nRow2 + 1]) == 0)
+                    if (nRow2 + 1 < objArrArr2.Count && cmp.Compare(obj1[nCompareIndex1], ((object[])objArrArr2[nRow2 + 1])[nCompareIndex2]) == 0)
                     {
                         do
                         {
                             ++nRow2;
-                        } while (nRow2 + 1 < objArrArr2.Count && cmp.Compare(obj1[nCompareIndex1], (object[])objArrArr2[nRow2 + 1]) == 0);
+                        } while (nRow2 + 1 < objArrArr2.Count && cmp.Compare(obj1[nCompareIndex1], ((object[])objArrArr2[nRow2 + 1])[nCompareIndex2]) == 0);
                     }
 
                     ++nRow1;
