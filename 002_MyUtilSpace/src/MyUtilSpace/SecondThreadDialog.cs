@@ -7,46 +7,36 @@ namespace MyUtilSpace
 {
     // The small "Connecting to the server..." window shown during a web call. It runs on a
     // thread of its own and never blocks the call: the call only posts to the window's
-    // thread. It hides by moving off the screen: under Mono a second thread's Hide can
-    // deadlock with the first thread's message loop.
+    // thread. Under Mono, the window and its text are made by the calling thread (fonts used
+    // on two threads at once can crash the process), and it hides by moving off the screen
+    // (a second thread's Hide can deadlock with the first thread's message loop).
     public class SecondThreadDialog
     {
+        private static Bitmap m_bmpText = null;
         private readonly object m_lock = new object();
         private bool m_bHide = false;
         private bool m_bEnd = false;
         private Form m_form = null;
-        private Thread m_thread;
-
-        // The window's text, drawn by the calling thread: under Mono, text drawn on two
-        // threads at once can crash the process.
-        private static Bitmap m_bmpText = null;
 
         public SecondThreadDialog()
         {
-            if (m_bmpText == null)
-            {
-                Bitmap bmp = new Bitmap(260, 50);
-                using (Graphics g = Graphics.FromImage(bmp))
-                {
-                    g.Clear(SystemColors.Control);
-                    StringFormat format = new StringFormat();
-                    format.Alignment = StringAlignment.Center;
-                    format.LineAlignment = StringAlignment.Center;
-                    g.DrawString("Connecting to the server...", Control.DefaultFont, SystemBrushes.ControlText, new RectangleF(0, 0, 260, 50), format);
-                }
-                m_bmpText = bmp;
-            }
-            m_thread = new Thread(new ThreadStart(RunConnectDlg));
-            m_thread.IsBackground = true;
-            m_thread.SetApartmentState(ApartmentState.STA);
-            m_thread.Start();
-        }
-
-        private void RunConnectDlg()
-        {
+            Form form;
             try
             {
-                Form form = new Form();
+                if (m_bmpText == null)
+                {
+                    Bitmap bmp = new Bitmap(260, 50);
+                    using (Graphics g = Graphics.FromImage(bmp))
+                    {
+                        g.Clear(SystemColors.Control);
+                        StringFormat format = new StringFormat();
+                        format.Alignment = StringAlignment.Center;
+                        format.LineAlignment = StringAlignment.Center;
+                        g.DrawString("Connecting to the server...", Control.DefaultFont, SystemBrushes.ControlText, new RectangleF(0, 0, 260, 50), format);
+                    }
+                    m_bmpText = bmp;
+                }
+                form = new Form();
                 form.AutoScaleMode = AutoScaleMode.None;
                 form.Text = "Connecting to the server...";
                 form.FormBorderStyle = FormBorderStyle.FixedToolWindow;
@@ -54,6 +44,22 @@ namespace MyUtilSpace
                 form.ShowInTaskbar = false;
                 form.ClientSize = m_bmpText.Size;
                 form.BackgroundImage = m_bmpText;
+            }
+            catch (Exception)
+            {
+                // No display: the call goes on without the window.
+                return;
+            }
+            Thread thread = new Thread(delegate() { RunConnectDlg(form); });
+            thread.IsBackground = true;
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+        }
+
+        private void RunConnectDlg(Form form)
+        {
+            try
+            {
                 form.Load += delegate(object sender, EventArgs e)
                 {
                     lock (m_lock)
@@ -65,17 +71,15 @@ namespace MyUtilSpace
                             PostToForm(false);
                     }
                 };
+                bool bEnd;
                 lock (m_lock)
-                {
-                    if (m_bEnd)
-                        return;
-                }
-                Application.Run(form);
+                    bEnd = m_bEnd;
+                if (!bEnd)
+                    Application.Run(form);
                 form.Dispose();
             }
             catch (Exception)
             {
-                // No display: the call goes on without the window.
             }
         }
 
