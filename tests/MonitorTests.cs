@@ -31,6 +31,15 @@ namespace Tests
         }
 
         [Fact]
+        public void Without_a_licence_file_the_program_says_so_and_ends()
+        {
+            Assert.False(System.IO.File.Exists("SmartCtrl.lic") || System.IO.File.Exists("psim.lic") || System.IO.File.Exists("dsim.lic"));
+            var main = typeof(ActiveUsers).Assembly.GetType("PsimMonitor.Program").GetMethod("Main", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+            Assert.Equal(new[] { "MessageBoxForm" }, UiHelper.CloseDialogs(() => main.Invoke(null, null)).ToArray());
+            Assert.Equal(new[] { "License Monitor" }, UiHelper.m_arrLastTexts.ToArray());
+        }
+
+        [Fact]
         public void LoadModulesNames_reads_ProductTable_from_the_hosted_database()
         {
             NewLicenceDb(1001, 0);

@@ -11,12 +11,16 @@ namespace Tests
 {
     static class UiHelper
     {
+        // The captions of the windows that the last CloseDialogs closed.
+        public static List<string> m_arrLastTexts = new List<string>();
+
         // Runs an action that may open modal dialogs or message boxes, and closes each one
         // that opens meanwhile, so that no test leaves one open. Returns their type names.
         public static List<string> CloseDialogs(Action action)
         {
             var before = new HashSet<Form>(Application.OpenForms.Cast<Form>());
             var closed = new List<string>();
+            m_arrLastTexts = new List<string>();
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
@@ -24,6 +28,7 @@ namespace Tests
                     if (!before.Contains(f) && f.GetType() != typeof(Form) && f.Visible)
                     {
                         closed.Add(f.GetType().Name);
+                        m_arrLastTexts.Add(f.Text);
                         f.Close();
                     }
             };
