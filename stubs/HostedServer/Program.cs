@@ -53,7 +53,6 @@ namespace HostedServer
             string strRequestLine = ReadLine(stream);
             string[] arrParts = strRequestLine.Split(' ');
             int nContentLength = 0;
-            bool bChunked = false;
             string strLine;
             while ((strLine = ReadLine(stream)).Length > 0)
             {
@@ -62,10 +61,8 @@ namespace HostedServer
                 string strValue = strLine.Substring(nColon + 1).Trim();
                 if (strName == "content-length")
                     nContentLength = int.Parse(strValue);
-                else if (strName == "transfer-encoding" && strValue.ToLowerInvariant().Contains("chunked"))
-                    bChunked = true;
             }
-            byte[] body = bChunked ? ReadChunked(stream) : ReadBytes(stream, nContentLength);
+            byte[] body = ReadBytes(stream, nContentLength);
 
             // "http://host/icasp/pa10.aspx/?SqlCommGeneral": the program and the command.
             string strTarget = arrParts[1];
@@ -547,20 +544,6 @@ namespace HostedServer
             while (nRead < nLen && (n = stream.Read(data, nRead, nLen - nRead)) > 0)
                 nRead += n;
             return data;
-        }
-
-        static byte[] ReadChunked(Stream stream)
-        {
-            MemoryStream ms = new MemoryStream();
-            int nLen;
-            while ((nLen = int.Parse(ReadLine(stream).Split(';')[0].Trim(), NumberStyles.HexNumber)) > 0)
-            {
-                byte[] chunk = ReadBytes(stream, nLen);
-                ms.Write(chunk, 0, chunk.Length);
-                ReadLine(stream);
-            }
-            ReadLine(stream);
-            return ms.ToArray();
         }
     }
 

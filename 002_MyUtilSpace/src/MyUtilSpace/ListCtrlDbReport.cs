@@ -14,6 +14,7 @@ namespace MyUtilSpace
 
     // A report list: one row (object[]) per item. The first column is the row's id, kept in
     // the item's Tag; a click on a column header sorts by that column, a second click reverses.
+    // The number column is renumbered whenever the rows are shown again.
     public class ListCtrlDbReport : ListView
     {
         public bool m_bShowNumberCol = false;
@@ -90,7 +91,6 @@ namespace MyUtilSpace
         {
             FillList(objArrArr);
             SortRows();
-            ResetColNumber();
         }
 
         public void SetSql(string strSql)
@@ -124,7 +124,6 @@ namespace MyUtilSpace
             else
                 FillList(objArrArr);
             SortRows();
-            ResetColNumber();
             return true;
         }
 
@@ -160,7 +159,6 @@ namespace MyUtilSpace
             m_bSortDesc = (e.Column == m_nSortCol) ? !m_bSortDesc : false;
             m_nSortCol = e.Column;
             SortRows();
-            ResetColNumber();
         }
 
         protected void SortRows()

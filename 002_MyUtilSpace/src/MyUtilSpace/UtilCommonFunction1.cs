@@ -613,14 +613,6 @@ namespace MyUtilSpace
             }
         }
 
-        public System.Collections.ICollection Keys
-        {
-            get
-            {
-                return Dictionary.Keys;
-            }
-        }
-
         public void Add(string key, string value)
         {
             Dictionary.Add(key, value);
@@ -634,14 +626,6 @@ namespace MyUtilSpace
         public void Remove(string key)
         {
             Dictionary.Remove(key);
-        }
-
-        protected override void OnValidate(System.Object key, System.Object value)
-        {
-            if (key.GetType() != System.Type.GetType("System.String"))
-                throw new System.ArgumentException("key must be of type String.", "key");
-            if (value != null && value.GetType() != System.Type.GetType("System.String"))
-                throw new System.ArgumentException("value must be of type String.", "value");
         }
     }
 
