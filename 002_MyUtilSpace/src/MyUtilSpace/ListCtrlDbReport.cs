@@ -74,7 +74,7 @@ namespace MyUtilSpace
         {
             m_nSortCol = nCol;
             m_bSortDesc = bDesc;
-            SortRows();
+            FillList(m_arrRows);
         }
 
         // The number column shows the row number 1..n in the order shown.
@@ -90,7 +90,6 @@ namespace MyUtilSpace
         public void ReloadDB(ref ArrayList objArrArr, ref string[] arrTitlesToPreserve)
         {
             FillList(objArrArr);
-            SortRows();
         }
 
         public void SetSql(string strSql)
@@ -123,13 +122,20 @@ namespace MyUtilSpace
             }
             else
                 FillList(objArrArr);
-            SortRows();
             return true;
         }
 
+        // Shows the rows in the order of the sort column, if one is set.
         protected void FillList(ArrayList objArrArr)
         {
-            m_arrRows = objArrArr != null ? objArrArr : new ArrayList();
+            m_arrRows = objArrArr != null ? new ArrayList(objArrArr) : new ArrayList();
+            if (m_nSortCol >= 0 && m_nSortCol < this.Columns.Count)
+            {
+                SortTypes sortType = SortTypes.Sort_String;
+                if (m_arrSortType != null && m_nSortCol < m_arrSortType.Length)
+                    sortType = m_arrSortType[m_nSortCol];
+                m_arrRows.Sort(new RowComparer(this, m_nSortCol, sortType, m_bSortDesc));
+            }
             this.BeginUpdate();
             this.Items.Clear();
             int nCols = this.Columns.Count;
@@ -158,19 +164,7 @@ namespace MyUtilSpace
         {
             m_bSortDesc = (e.Column == m_nSortCol) ? !m_bSortDesc : false;
             m_nSortCol = e.Column;
-            SortRows();
-        }
-
-        protected void SortRows()
-        {
-            if (m_nSortCol < 0 || m_nSortCol >= this.Columns.Count)
-                return;
-            SortTypes sortType = SortTypes.Sort_String;
-            if (m_arrSortType != null && m_nSortCol < m_arrSortType.Length)
-                sortType = m_arrSortType[m_nSortCol];
-            ArrayList arrSorted = new ArrayList(m_arrRows);
-            arrSorted.Sort(new RowComparer(this, m_nSortCol, sortType, m_bSortDesc));
-            FillList(arrSorted);
+            FillList(m_arrRows);
         }
 
         // Dates come as "MMM-d-yyyy hh:nn:ss AM/PM"; an empty one is no date.
