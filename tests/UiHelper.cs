@@ -16,15 +16,26 @@ namespace Tests
 
         // Runs an action that may open modal dialogs or message boxes, and closes each one
         // that opens meanwhile, so that no test leaves one open. Returns their type names.
+        // The open windows (another thread's connecting window may change the list meanwhile).
+        public static Form[] OpenForms()
+        {
+            while (true)
+                try
+                {
+                    return Application.OpenForms.Cast<Form>().ToArray();
+                }
+                catch (InvalidOperationException) { }
+        }
+
         public static List<string> CloseDialogs(Action action)
         {
-            var before = new HashSet<Form>(Application.OpenForms.Cast<Form>());
+            var before = new HashSet<Form>(OpenForms());
             var closed = new List<string>();
             m_arrLastTexts = new List<string>();
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
-                foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                foreach (Form f in OpenForms())
                     if (!before.Contains(f) && f.GetType() != typeof(Form) && f.Visible)
                     {
                         closed.Add(f.GetType().Name);

@@ -136,15 +136,9 @@ namespace Tests
             Assert.Equal(0, web.m_nResult);
         }
 
-        // The connecting windows open now (another thread's may change the list meanwhile).
         static Form[] Connecting()
         {
-            while (true)
-                try
-                {
-                    return Application.OpenForms.Cast<Form>().Where(f => f.Text == "Connecting to the server...").ToArray();
-                }
-                catch (InvalidOperationException) { }
+            return UiHelper.OpenForms().Where(f => f.Text == "Connecting to the server...").ToArray();
         }
 
         static void WaitFor(Func<bool> bDone)
