@@ -59,11 +59,12 @@ namespace Tests
         public void StringToMap2_skips_tabs_and_ends_pairs_at_line_ends()
         {
             var map = new StringToStringDictionary();
-            string str = "a\t= 1\r\nb=%0032\nc=3&d=4";
+            string str = "a\t= 1\r\nb=%0032\nc=3&e=&d=4";
             Assert.True(new CoderDecoderClass(6).StringToMap2(str.ToCharArray(), str.Length, ref map));
             Assert.Equal("1", map["a"]);
             Assert.Equal("2", map["b"]);
             Assert.Equal("3", map["c"]);
+            Assert.Equal("", map["e"]);
             Assert.Equal("4", map["d"]);
 
             var map1 = new StringToStringDictionary();

@@ -24,6 +24,9 @@ namespace Tests
                     UiHelper.Find<TextBox>(dlg, "textBoxAddress").Text = "";
                     Assert.Single(UiHelper.CloseDialogs(() => buttonOK.PerformClick()));
                     Assert.Equal(DialogResult.None, dlg.DialogResult);
+                    UiHelper.Find<TextBox>(dlg, "textBoxAddress").Text = "  ";
+                    Assert.Single(UiHelper.CloseDialogs(() => buttonOK.PerformClick()));
+                    Assert.Equal(DialogResult.None, dlg.DialogResult);
 
                     UiHelper.Find<TextBox>(dlg, "textBoxAddress").Text = "proxy.local";
                     UiHelper.Find<TextBox>(dlg, "textBoxPort").Text = "80a";

@@ -144,7 +144,10 @@ namespace Tests
         {
             var box = new TextBox { Text = "" };
             Assert.Single(UiHelper.CloseDialogs(() => Assert.False(Util1.CheckEmptyControl(box))));
-            Assert.True(Util1.CheckNumberControl(box, true));
+            box.Text = "  ";
+            Assert.Single(UiHelper.CloseDialogs(() => Assert.False(Util1.CheckEmptyControl(box))));
+            box.Text = "  ";
+            Assert.Empty(UiHelper.CloseDialogs(() => Assert.True(Util1.CheckNumberControl(box, true))));
             Assert.Equal("0", box.Text);
             box.Text = "12.5";
             Assert.Single(UiHelper.CloseDialogs(() => Assert.False(Util1.CheckNumberControl(box, false))));

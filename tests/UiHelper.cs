@@ -14,8 +14,6 @@ namespace Tests
         // The captions of the windows that the last CloseDialogs closed.
         public static List<string> m_arrLastTexts = new List<string>();
 
-        // Runs an action that may open modal dialogs or message boxes, and closes each one
-        // that opens meanwhile, so that no test leaves one open. Returns their type names.
         // The open windows (another thread's connecting window may change the list meanwhile).
         public static Form[] OpenForms()
         {
@@ -27,6 +25,8 @@ namespace Tests
                 catch (InvalidOperationException) { }
         }
 
+        // Runs an action that may open modal dialogs or message boxes, and closes each one
+        // that opens meanwhile, so that no test leaves one open. Returns their type names.
         public static List<string> CloseDialogs(Action action)
         {
             var before = new HashSet<Form>(OpenForms());

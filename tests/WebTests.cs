@@ -109,7 +109,7 @@ namespace Tests
         static string[] Sync(int nSN, string strInfo)
         {
             byte[] send = SyncBuffer(nSN, strInfo), receive = null;
-            Assert.True(UtilWeb.SyncTable(ref send, true, ref receive, true));
+            Assert.Empty(UiHelper.CloseDialogs(() => Assert.True(UtilWeb.SyncTable(ref send, true, ref receive, true))));
             var br = new BinaryReader(new MemoryStream(receive), Encoding.Unicode);
             return Enumerable.Range(0, br.ReadInt32()).Select(i => br.ReadString()).ToArray();
         }
@@ -121,18 +121,23 @@ namespace Tests
             int nSN = new Random().Next(100000, 900000);
             Assert.Equal(new[] { "added first" }, Sync(nSN, "first"));
             Assert.Equal(new[] { "updated second" }, Sync(nSN, "second"));
+            Assert.Equal(new[] { "updated O'Brien" }, Sync(nSN, "O'Brien"));
         }
 
         [Fact]
         public void The_licence_install_service_refuses()
         {
+            // No proxy user name set, and an earlier call's answer still in place.
             var web = new LibCLR4.ManagedWebAccess
             {
                 m_bUseProxy = true, m_strProxyAddress = "127.0.0.1", m_nProxyPort = HostedDb.m_nPort,
-                m_strProxyUsername = "", m_strProxyPassword = "", m_strInput = "SN=1234"
+                m_strInput = "SN=1234", m_strOutput = "earlier answer", m_nResult = 200
             };
+            string strLog = Path.Combine(HostedDb.m_strDataDir, "server.log");
+            int nCalls = File.ReadAllLines(strLog).Count(s => s.StartsWith("ic10.aspx"));
             Assert.Equal(1, web.CallServer());
-            Assert.True(string.IsNullOrEmpty(web.m_strOutput));
+            Assert.Equal(nCalls + 1, File.ReadAllLines(strLog).Count(s => s.StartsWith("ic10.aspx")));
+            Assert.Equal("", web.m_strOutput);
             Assert.Equal(0, web.m_nResult);
         }
 

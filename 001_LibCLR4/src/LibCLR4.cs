@@ -53,6 +53,10 @@ namespace LibCLR4
 
         public int CallServer()
         {
+            // A call that fails leaves no earlier call's answer behind.
+            m_nResult = 0;
+            m_strOutput = "";
+            System.Net.WebResponse wrResponse = null;
             try
             {
                 // Turning this off sends the POST body at once instead of first waiting for a 100
@@ -72,9 +76,7 @@ namespace LibCLR4
                     // Address and port are joined as "address:port", e.g. "proxy.local:8080"; the
                     // true argument bypasses the proxy for local addresses.
                     proxy = new System.Net.WebProxy(string.Format("{0}:{1}", m_strProxyAddress, m_nProxyPort), true);
-                    // A null username throws here, and the catch swallows it, so the request is
-                    // never sent.
-                    if (m_strProxyUsername.Length > 0)
+                    if (!string.IsNullOrEmpty(m_strProxyUsername))
                     {
                         proxy.Credentials = new System.Net.NetworkCredential(m_strProxyUsername, m_strProxyPassword);
                     }
@@ -98,7 +100,7 @@ namespace LibCLR4
                 PostDataStream.Close();
 
                 //Retrieve response
-                System.Net.WebResponse wrResponse = wrRequest.GetResponse();
+                wrResponse = wrRequest.GetResponse();
                 // Each byte becomes one char, so a multi-byte UTF-8 reply comes out as separate
                 // Latin-1 characters rather than decoded text.
                 Stream ResponseStream = new BufferedStream(wrResponse.GetResponseStream());
@@ -124,12 +126,14 @@ namespace LibCLR4
                     }
                 }
                 // Set only after the whole reply has been read; any exception skips this line and
-                // leaves the previous value.
+                // leaves 0.
                 m_nResult = (int)System.Net.HttpStatusCode.OK;
                 wrResponse.Close();
             }
             catch (Exception)
             {
+                if (wrResponse != null)
+                    wrResponse.Close();
             }
             // The return value is always 1, whether or not the call succeeded; callers have to
             // check m_nResult and m_strOutput instead.

@@ -365,17 +365,20 @@ namespace HostedServer
                     bool bAdd = bAddOnly;
                     if (!bAddOnly)
                     {
-                        cmd.CommandText = JetToSqlite(string.Format(strTestSql, arrRow));
+                        CUtilAccessDB.SetCommandWithValues(cmd, strTestSql, arrRow);
+                        cmd.CommandText = JetToSqlite(cmd.CommandText);
                         object objTest = cmd.ExecuteScalar();
                         bAdd = objTest == null || objTest == DBNull.Value;
                     }
-                    cmd.CommandText = JetToSqlite(string.Format(bAdd ? strInsertSql : strUpdateSql, arrRow));
+                    CUtilAccessDB.SetCommandWithValues(cmd, bAdd ? strInsertSql : strUpdateSql, arrRow);
+                    cmd.CommandText = JetToSqlite(cmd.CommandText);
                     cmd.ExecuteNonQuery();
                     string strReturnSql = bAdd ? strReturnInsertSql : strReturnUpdateSql;
                     object objReturn = null;
                     if (strReturnSql.Length > 0)
                     {
-                        cmd.CommandText = JetToSqlite(string.Format(strReturnSql, arrRow));
+                        CUtilAccessDB.SetCommandWithValues(cmd, strReturnSql, arrRow);
+                        cmd.CommandText = JetToSqlite(cmd.CommandText);
                         objReturn = cmd.ExecuteScalar();
                     }
                     arrReturns.Add(Util1.MyDbObjectString(objReturn));

@@ -6,6 +6,7 @@ using System.Text;
 using System.IO;
 using System.Data.OleDb;
 using System.Data;
+using System.Text.RegularExpressions;
 
 
 namespace MyUtilSpace
@@ -1240,6 +1241,20 @@ namespace MyUtilSpace
             return false;
         }
 
+        // Puts a sync statement on the command with the row's values as parameters: each {n} of
+        // the statement (with the quotes or #s around it) becomes a ? holding value n.
+        public static void SetCommandWithValues(IDbCommand myCommand, string strSql, object[] arrValues)
+        {
+            myCommand.Parameters.Clear();
+            myCommand.CommandText = Regex.Replace(strSql, @"(['#]?)\{(\d+)\}\1", m =>
+            {
+                IDbDataParameter param = myCommand.CreateParameter();
+                param.Value = arrValues[int.Parse(m.Groups[2].Value)];
+                myCommand.Parameters.Add(param);
+                return "?";
+            });
+        }
+
         // Inserts values in the local DB if the records aren't there, ie sync
         public static bool SynchronizeDBTable(ref OleDbConnection pDB, string strTableName, string strAddSql, string strUpdateSql, 
             string strTestAddUpdate, string strReturnOnAdd, string strReturnOnUpdate, 
@@ -1288,7 +1303,7 @@ namespace MyUtilSpace
                     if (!bAddOnly)
                     {
                         // then get the return value of the determine command above 
-                        myCommand.CommandText = string.Format(strTestAddUpdate, obj);
+                        SetCommandWithValues(myCommand, strTestAddUpdate, obj);
                         aVal = myCommand.ExecuteScalar();
 
                         // If nothing returned then add it
@@ -1305,26 +1320,26 @@ namespace MyUtilSpace
                     if (bDoAdd)
                     {
                         // then apply the add sql:
-                        myCommand.CommandText = string.Format(strAddSql, obj);
+                        SetCommandWithValues(myCommand, strAddSql, obj);
 						int n = myCommand.ExecuteNonQuery();
                         nNumRowsAffected += n;
 
                         if (strReturnOnAdd != null && strReturnOnAdd.Length > 0)
                         {
-                            myCommand.CommandText = string.Format(strReturnOnAdd, obj);
+                            SetCommandWithValues(myCommand, strReturnOnAdd, obj);
                             objReturn = myCommand.ExecuteScalar();
                         }
                     }
                     else
                     {
                         // apply the update sql:
-                        myCommand.CommandText = string.Format(strUpdateSql, obj);
+                        SetCommandWithValues(myCommand, strUpdateSql, obj);
 						int n = myCommand.ExecuteNonQuery();
                         nNumRowsAffected += n;
 
                         if (strReturnOnUpdate != null && strReturnOnUpdate.Length > 0)
                         {
-                            myCommand.CommandText = string.Format(strReturnOnUpdate, obj);
+                            SetCommandWithValues(myCommand, strReturnOnUpdate, obj);
                             objReturn = myCommand.ExecuteScalar();
                         }
                     }

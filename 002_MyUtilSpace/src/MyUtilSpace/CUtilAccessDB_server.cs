@@ -706,6 +706,7 @@ namespace MyUtilSpace
                         else if (arrSqlType[i] >= _SQLTYPE_GO_ON_WITH_RECORDS_SET_END && arrSqlType[i] < _SQLTYPE_JUM_TO_STEP)
                         {
                             int nMy = arrSqlType[i];
+                            arrReturnSqlResults[i] = 0;
                             if (nMy == 3001)
                             {
                                 decimal nOrgId = Util1.ConvertToDecimal(arrStrSql[i]);
@@ -1949,7 +1950,7 @@ namespace MyUtilSpace
                     bool bAdd1 = true;
                     if (bAddOnly == false)
                     {
-                        myDataCommand.CommandText = string.Format(strTestAddUpdate, objParams);
+                        CUtilAccessDB.SetCommandWithValues(myDataCommand, strTestAddUpdate, objParams);
 
                         obj2 = myDataCommand.ExecuteScalar();
                         if (obj2 != null)
@@ -1965,25 +1966,25 @@ namespace MyUtilSpace
                     obj1 = null;
                     if (bAdd1)
                     {
-                        myDataCommand.CommandText = string.Format(strAddSql, objParams);
+                        CUtilAccessDB.SetCommandWithValues(myDataCommand, strAddSql, objParams);
                         int n1 = myDataCommand.ExecuteNonQuery();
                         nNumRowsAffected += n1;
 
                         if (strReturnOnAdd != null && strReturnOnAdd.Length > 0)
                         {
-                            myDataCommand.CommandText = string.Format(strReturnOnAdd, objParams);
+                            CUtilAccessDB.SetCommandWithValues(myDataCommand, strReturnOnAdd, objParams);
                             obj1 = myDataCommand.ExecuteScalar();
                         }
                     }
                     else
                     {
-                        myDataCommand.CommandText = string.Format(strUpdateSql, objParams);
+                        CUtilAccessDB.SetCommandWithValues(myDataCommand, strUpdateSql, objParams);
                         int n1 = myDataCommand.ExecuteNonQuery();
                         nNumRowsAffected += n1;
 
                         if (strReturnOnUpdate != null && strReturnOnUpdate.Length > 0)
                         {
-                            myDataCommand.CommandText = string.Format(strReturnOnUpdate, objParams);
+                            CUtilAccessDB.SetCommandWithValues(myDataCommand, strReturnOnUpdate, objParams);
                             obj1 = myDataCommand.ExecuteScalar();
                         }
                     }

@@ -579,8 +579,9 @@ namespace MyUtilSpace
                 char[] szDataUnCoded = null;
                 int nDataLen = 0;
 
-                UnCodeStream(
-                    nType, szInput, nInputLen, ref szDataUnCoded, ref nDataLen);
+                if (!UnCodeStream(
+                    nType, szInput, nInputLen, ref szDataUnCoded, ref nDataLen))
+                    return false;
 
                 szInput = szDataUnCoded;
                 nInputLen = nDataLen;
@@ -741,7 +742,7 @@ namespace MyUtilSpace
                         b_IsName = false;
                     else if (ch == '&' || ch == '\r' || ch == '\n')
                     {
-                        if (nName_Ctr > 0 && nValue_Ctr > 0)
+                        if (nName_Ctr > 0)
                             b_EndOfPair = true;
                     }
                     else if (ch == '\t')

@@ -61,7 +61,7 @@ namespace MyUtilSpace
         public static bool CheckEmptyControl(Control obj)
         {
 
-            obj.Text.Trim();
+            obj.Text = obj.Text.Trim();
             if (obj.Text.Length == 0)
             {
                 obj.Focus();
@@ -462,7 +462,7 @@ namespace MyUtilSpace
         /// </summary>
         public static bool CheckNumberControl(Control obj, bool bSetEmptyToZero)
         {
-            obj.Text.Trim();
+            obj.Text = obj.Text.Trim();
             if (obj.Text.Length == 0)
             {
                 if (bSetEmptyToZero)
@@ -496,7 +496,7 @@ namespace MyUtilSpace
         /// </summary>
         public static bool CheckCurrencyControl(Control obj, bool bSetEmptyToZero)
         {
-            obj.Text.Trim();
+            obj.Text = obj.Text.Trim();
             if (obj.Text.Length == 0)
             {
                 if (bSetEmptyToZero)
@@ -531,7 +531,7 @@ namespace MyUtilSpace
         /// </summary>
         public static bool CheckCurrencyControl2(Control obj, string strDefaultText)
         {
-            obj.Text.Trim();
+            obj.Text = obj.Text.Trim();
             if (obj.Text.Length == 0)
             {
                 obj.Text = strDefaultText;

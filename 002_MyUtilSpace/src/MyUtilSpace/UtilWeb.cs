@@ -102,6 +102,7 @@ namespace MyUtilSpace
                 string sResponse = binRead.ReadString();
 				if ( sResponse != sCode )
 				{
+					binRead.Close();
 					objDlg.HideConnectDlg();
 					return false;
                 }
