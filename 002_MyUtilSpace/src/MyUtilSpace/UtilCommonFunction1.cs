@@ -259,44 +259,44 @@ namespace MyUtilSpace
 
         public static string MakeModulesListFromField2(string strModulesField)
         {
-            int nModuleId = (int) 0;
-            int nTotalModules = (int) m_ModuleNames.Length;
+            int nModuleId = 0;
+            int nTotalModules = m_ModuleNames.Length;
 
-            string[] varModuleIDs;
-            int i1;
-            int iLoop1;
-            string strCommaPlusSpace;
+            string[] arrModuleIDs;
+            int i;
+            int nCount;
+            string strModules;
 
-            varModuleIDs = strModulesField.Split(new char[] { ',' });
-            iLoop1 = (int) varModuleIDs.Length;
-            strCommaPlusSpace = "";
-            for (i1 = 0 ; i1 < iLoop1 ; i1++)
+            arrModuleIDs = strModulesField.Split(new char[] { ',' });
+            nCount = arrModuleIDs.Length;
+            strModules = "";
+            for (i = 0 ; i < nCount ; i++)
             {
-                nModuleId = Util1.ConvertToInt32(varModuleIDs[i1]) ;
+                nModuleId = Util1.ConvertToInt32(arrModuleIDs[i]) ;
                 if ((nModuleId >= 0) && (nModuleId < nTotalModules))
                 {
-                    if (strCommaPlusSpace.Length > 0)
-                        strCommaPlusSpace += ",";
+                    if (strModules.Length > 0)
+                        strModules += ",";
 
-                    strCommaPlusSpace += Util1.ConvertToString(m_ModuleNames[nModuleId]);
+                    strModules += Util1.ConvertToString(m_ModuleNames[nModuleId]);
                 }
             }
 
-            return strCommaPlusSpace;
+            return strModules;
         }
 
 
         public static bool LoadModulesNames (bool bServerDB, string strDbName, string strDbPassword)
         {
-            string[] argstrArrSqlCmds = new string[1] {
+            string[] strCmds = new string[1] {
             " SELECT ProductID, ProductName, ProductVersion, PType, ModuleNumber FROM ProductTable order by ModuleNumber; "
             };
-            int nRecordsCounter = (int) 0;
-            string argpszStrError = "";
-            System.Object[] td = null;
-            long argpnCmdDbType = (long) 0;
-            System.Collections.ArrayList[] argarrLists = null;
-            System.Object[] argObjects = null;
+            int nErrorCode = 0;
+            string strError = "";
+            System.Object[] objArrResults = null;
+            long nRowsAffected = 0;
+            System.Collections.ArrayList[] objArrReceiveArrays = null;
+            System.Object[] objArrTitles = null;
 
             bool bNoDbName = true;
             if (strDbName != null && strDbName.Length > 0)
@@ -308,24 +308,22 @@ namespace MyUtilSpace
                 bServerDB,
                 strDbName,
                 strDbPassword,
-                ref nRecordsCounter,
-                ref argpszStrError,
+                ref nErrorCode,
+                ref strError,
                 null,
                 null,
-                ref td,
-                ref argpnCmdDbType,
-                argstrArrSqlCmds,
-                ref argarrLists,
-                ref argObjects))
+                ref objArrResults,
+                ref nRowsAffected,
+                strCmds,
+                ref objArrReceiveArrays,
+                ref objArrTitles))
                 return false;
 
-            ArrayList arrList = argarrLists[0];
+            ArrayList arrList = objArrReceiveArrays[0];
             Int32 iCnt = arrList.Count;
             bool bFound = false;
             for (int i = 0; i < iCnt; ++i)
             {
-                int nKey = Util1.ConvertToInt32(((object[])arrList[i])[0]);
-                int nPType = Util1.ConvertToInt32(((object[])arrList[i])[3]);
                 int nModuleId = Util1.ConvertToInt32(((object[])arrList[i])[4]);
 
                 if (bFound == false && nModuleId == 0)

@@ -68,20 +68,20 @@ namespace SoftkeyManager
             this.ReadData(ref objArrArrReturn);
             // The column count must match the length of every per-column array below: 9 for a
             // group serial, 7 otherwise.
-            int num = 9;
+            int nColumns = 9;
             if (this.m_bIsGroup)
             {
-                num = 9;
+                nColumns = 9;
             }
             else
             {
-                num = 7;
+                nColumns = 7;
             }
             this.listView1.m_bShowNumberCol = true;
             this.listView1.m_bHideColId = true;
-            int[] nArrSizeRatios = new int[num];
-            MyUtilSpace.SortTypes[] arrSortTypes = new MyUtilSpace.SortTypes[num];
-            string[] arrTitles = new string[num];
+            int[] nArrSizeRatios = new int[nColumns];
+            MyUtilSpace.SortTypes[] arrSortTypes = new MyUtilSpace.SortTypes[nColumns];
+            string[] arrTitles = new string[nColumns];
             int[] arrColumnMap = null;
             int nSortIndex = 0;
             if (this.m_bIsGroup)
@@ -120,7 +120,7 @@ namespace SoftkeyManager
             {
                 // Maps each shown column to a query column and skips query columns 1 and 2
                 // (SSN.INFO and INSTALLS.SSN). For example, "Login Name" shows query column 3.
-                arrColumnMap = new int[num];
+                arrColumnMap = new int[nColumns];
                 arrColumnMap[0] = 0;
                 arrColumnMap[1] = 3;
                 arrColumnMap[2] = 4;
@@ -162,7 +162,7 @@ namespace SoftkeyManager
             this.listView1.m_DB_bServerDB = MyAppData.MyConstants.m_bServerDB;
             this.listView1.m_DB_strDbName = this.m_strDbName;
             this.listView1.m_DB_strDbPass = MyAppData.MyConstants_SK.m_strDbPassword_SK;
-            this.listView1.InitializeList(ref objArrArrReturn, arrColumnMap, false, ref arrTitles, nArrSizeRatios, arrSortTypes, (int[]) null, (HorizontalAlignment[]) null);
+            this.listView1.InitializeList(ref objArrArrReturn, arrColumnMap, false, ref arrTitles, nArrSizeRatios, arrSortTypes, null, null);
             // Only the master version shows and enables Reset.
             if (this.m_bIsMasterVersion)
             {
@@ -208,23 +208,22 @@ namespace SoftkeyManager
                 // The offsets are measured from the size captured at startup, not from the last
                 // resize, so they never add up. Widening by 100 takes the list from 1176 to 1276
                 // and moves the Close button's X from 1083 to 1183.
-                int num = this.ClientSize.Width - this.m_OldClientSize.Width;
-                int num2 = this.ClientSize.Height - this.m_OldClientSize.Height;
-                Size size = new Size(this.m_szListView.Width + num, this.m_szListView.Height + num2);
-                this.listView1.Size = size;
-                this.buttonOK.Bounds = new Rectangle(new Point(this.m_OldbuttonOK.X + num, this.m_OldbuttonOK.Y + num2), this.buttonOK.Size);
-                this.buttonRefresh.Bounds = new Rectangle(new Point(this.m_OldbuttonRefresh.X + num, this.m_OldbuttonRefresh.Y + num2), this.buttonRefresh.Size);
-                this.buttonAbout.Bounds = new Rectangle(new Point(this.m_OldbuttonAbout.X + num, this.m_OldbuttonAbout.Y + num2), this.buttonAbout.Size);
-                this.buttonHelp.Bounds = new Rectangle(new Point(this.m_OldbuttonHelp.X + num, this.m_OldbuttonHelp.Y + num2), this.buttonHelp.Size);
-                this.Reset.Bounds = new Rectangle(new Point(this.m_OldReset.X + num, this.m_OldReset.Y + num2), this.Reset.Size);
-                this.label1.Bounds = new Rectangle(new Point(this.m_Oldlabel1.X + num, this.m_Oldlabel1.Y + num2), this.label1.Size);
+                int nDeltaWidth = this.ClientSize.Width - this.m_OldClientSize.Width;
+                int nDeltaHeight = this.ClientSize.Height - this.m_OldClientSize.Height;
+                this.listView1.Size = new Size(this.m_szListView.Width + nDeltaWidth, this.m_szListView.Height + nDeltaHeight);
+                this.buttonOK.Bounds = new Rectangle(new Point(this.m_OldbuttonOK.X + nDeltaWidth, this.m_OldbuttonOK.Y + nDeltaHeight), this.buttonOK.Size);
+                this.buttonRefresh.Bounds = new Rectangle(new Point(this.m_OldbuttonRefresh.X + nDeltaWidth, this.m_OldbuttonRefresh.Y + nDeltaHeight), this.buttonRefresh.Size);
+                this.buttonAbout.Bounds = new Rectangle(new Point(this.m_OldbuttonAbout.X + nDeltaWidth, this.m_OldbuttonAbout.Y + nDeltaHeight), this.buttonAbout.Size);
+                this.buttonHelp.Bounds = new Rectangle(new Point(this.m_OldbuttonHelp.X + nDeltaWidth, this.m_OldbuttonHelp.Y + nDeltaHeight), this.buttonHelp.Size);
+                this.Reset.Bounds = new Rectangle(new Point(this.m_OldReset.X + nDeltaWidth, this.m_OldReset.Y + nDeltaHeight), this.Reset.Size);
+                this.label1.Bounds = new Rectangle(new Point(this.m_Oldlabel1.X + nDeltaWidth, this.m_Oldlabel1.Y + nDeltaHeight), this.label1.Size);
             }
         }
 
         private void buttonAbout_Click(object sender, EventArgs e)
         {
-            AboutBox1 box1 = new AboutBox1();
-            box1.ShowDialog();
+            AboutBox1 dlg = new AboutBox1();
+            dlg.ShowDialog();
         }
 
         private void buttonHelp_Click(object sender, EventArgs e)
@@ -254,13 +253,13 @@ namespace SoftkeyManager
                 " SELECT INSTALLS.INDEX, SSN.INFO, INSTALLS.SSN, " + " INSTALLS.user1, " + " IIF(Len([INSTALLS.Computer])>0,[INSTALLS.Computer]," + " IIf(Len([Machine.INFO])>0,[Machine.INFO],IIf(Len([INSTALLS.MID1])>0,'MAC:' & [INSTALLS.MID1],'HD:' & [INSTALLS.HARDDISK]))), " + " IIF(INSTALLS.CheckoutType=2,'Machine','User') , " + " format(INSTALLS.ACTIVATE,'MMM-d-yyyy hh:nn:ss AM/PM'), " + " IIF(INSTALLS.EXPIRE=0, '', format(INSTALLS.EXPIRE,'MMM-d-yyyy hh:nn:ss AM/PM')), " + " INSTALLS.Modules " + " FROM SSN INNER JOIN (INSTALLS " + 
                 "  LEFT JOIN Machine ON " + " (INSTALLS.SN = Machine.SN) AND ((INSTALLS.SSN = Machine.SSN) OR (Machine.SSN=0)) AND " + " (INSTALLS.MID1 = Machine.MID1) AND (INSTALLS.PROCESSOR = Machine.PROCESSOR) AND " + "(INSTALLS.HARDDISK = Machine.HARDDISK)) " + " ON (SSN.SSN = INSTALLS.SSN) " + " WHERE (INSTALLS.STATUS = 1 ) AND (INSTALLS.SN = " + this.m_nSN + " ) order by INSTALLS.ACTIVATE desc; "
              };
-            int nOutParamsCount = 0;
+            int nErrorCode = 0;
             string strError = "";
-            object[] objArrParams = null;
-            long num2 = 0L;
+            object[] objArrResults = null;
+            long nRowsAffected = 0L;
             ArrayList[] objArrReceiveArrays = null;
-            object[] objArrSendParams = null;
-            if (!MyUtilSpace.UtilThisApp.DoCommandsGeneral(false, false, MyAppData.MyConstants.m_bServerDB, this.m_strDbName, MyAppData.MyConstants_SK.m_strDbPassword_SK, ref nOutParamsCount, ref strError, null, null, ref objArrParams, ref num2, strCmds, ref objArrReceiveArrays, ref objArrSendParams))
+            object[] objArrTitles = null;
+            if (!MyUtilSpace.UtilThisApp.DoCommandsGeneral(false, false, MyAppData.MyConstants.m_bServerDB, this.m_strDbName, MyAppData.MyConstants_SK.m_strDbPassword_SK, ref nErrorCode, ref strError, null, null, ref objArrResults, ref nRowsAffected, strCmds, ref objArrReceiveArrays, ref objArrTitles))
             {
                 // A failure with no message still gets some text to show.
                 if (strError.Length == 0)
@@ -272,37 +271,36 @@ namespace SoftkeyManager
             }
             else
             {
-                ArrayList list = objArrReceiveArrays[0];
+                ArrayList arrSns = objArrReceiveArrays[0];
                 // When the serial record is missing, objArrArrReturn stays as the caller passed it
                 // and m_bValidData turns false.
-                if ((list == null) || (list.Count == 0))
+                if ((arrSns == null) || (arrSns.Count == 0))
                 {
                     MessageBox.Show(this, "Record not Found.");
                     this.m_bValidData = false;
                 }
                 else
                 {
-                    object[] objArray3 = (object[]) list[0];
+                    object[] objArrSn = (object[]) arrSns[0];
                     // Bit 0 of GROUPPACK marks a group serial number.
-                    this.m_bIsGroup = (MyUtilSpace.Util1.ConvertToInt32(objArray3[0]) & 1) != 0;
-                    this.m_strSnInfo = MyUtilSpace.Util1.ConvertToString(objArray3[1]);
-                    this.m_strExpiry = MyUtilSpace.Util1.ConvertToString(objArray3[4]);
+                    this.m_bIsGroup = (MyUtilSpace.Util1.ConvertToInt32(objArrSn[0]) & 1) != 0;
+                    this.m_strSnInfo = MyUtilSpace.Util1.ConvertToString(objArrSn[1]);
+                    this.m_strExpiry = MyUtilSpace.Util1.ConvertToString(objArrSn[4]);
                     // A zero date value formats as Dec-30-1899, so it is treated as no expiry.
                     if (this.m_strExpiry.StartsWith("Dec-30-1899"))
                     {
                         this.m_strExpiry = "";
                     }
-                    ArrayList list2 = objArrReceiveArrays[1];
+                    ArrayList arrInstalls = objArrReceiveArrays[1];
                     string strField = "";
-                    int num3 = 0;
-                    int count = list2.Count;
+                    int nCount = arrInstalls.Count;
                     // Column 8 holds the raw modules field. It is replaced in place with a
                     // readable list before the rows reach the list control.
-                    for (num3 = 0; num3 < count; num3++)
+                    for (int i = 0; i < nCount; i++)
                     {
-                        object[] objArray4 = (object[]) list2[num3];
-                        strField = MyUtilSpace.Util1.ConvertToString(objArray4[8]);
-                        objArray4[8] = MyUtilSpace.ModulesBitArray.MakeModulesListFromField2(strField);
+                        object[] objArrRow = (object[]) arrInstalls[i];
+                        strField = MyUtilSpace.Util1.ConvertToString(objArrRow[8]);
+                        objArrRow[8] = MyUtilSpace.ModulesBitArray.MakeModulesListFromField2(strField);
                     }
                     objArrArrReturn = objArrReceiveArrays[1];
                 }
@@ -316,8 +314,8 @@ namespace SoftkeyManager
             int count = MyAppData.AppData_SK.m_arrActiveUsersDlgs.Count;
             for (int i = count - 1; i >= 0; i--)
             {
-                ActiveUsers users = (ActiveUsers) MyAppData.AppData_SK.m_arrActiveUsersDlgs[i];
-                if (users == this)
+                ActiveUsers dlg = (ActiveUsers) MyAppData.AppData_SK.m_arrActiveUsersDlgs[i];
+                if (dlg == this)
                 {
                     MyAppData.AppData_SK.m_arrActiveUsersDlgs.RemoveAt(i);
                 }
@@ -342,11 +340,11 @@ namespace SoftkeyManager
             int count = MyAppData.AppData_SK.m_arrActiveUsersDlgs.Count;
             for (int i = 0; i < count; i++)
             {
-                ActiveUsers users = (ActiveUsers) MyAppData.AppData_SK.m_arrActiveUsersDlgs[i];
-                if (users.m_nSN == nSN)
+                ActiveUsers dlg = (ActiveUsers) MyAppData.AppData_SK.m_arrActiveUsersDlgs[i];
+                if (dlg.m_nSN == nSN)
                 {
                     bExisting = true;
-                    return users;
+                    return dlg;
                 }
             }
             bExisting = false;
