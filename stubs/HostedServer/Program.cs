@@ -4,7 +4,7 @@
 // It listens on 127.0.0.1 only, and the program reaches it through its own proxy setting
 // (UtilWeb.m_bUseProxy, m_strProxyAddress "127.0.0.1", m_nProxyPort), so requests come in
 // proxy form. The databases are SQLite files in the data folder, one per database name
-// (none given: MAINDB1), made from 002_MyUtilSpace/db/schema.sql; the Access SQL that the
+// (none given: MAINDB1), made from db/schema.sql; the Access SQL that the
 // program sends is run as it is, read the SQLite way (see JetToSqlite).
 // The mail service is not rebuilt: a mail is written to the data folder's mail folder.
 // The licence install service always refuses.
