@@ -1030,7 +1030,7 @@ namespace MyUtilSpace
                 nLength1 = 0;
                 if (arrReturnSqlResults != null)
                 {
-                    nLength1 = (long)(arrReturnSqlResults.Length);
+                    nLength1 = arrReturnSqlResults.Length;
                     bw.Write(nLength1);
                     for (i = 0; i < nLength1; i++)
                     {
@@ -1050,7 +1050,7 @@ namespace MyUtilSpace
                 nLength2 = 0;
                 if (arrStrSqlVals != null && arrStrSqlVals.Length > 0)
                 {
-                    nLength2 = (long)(arrStrSqlVals.Length);
+                    nLength2 = arrStrSqlVals.Length;
                     arrArrValReturns = new ArrayList[nLength2];
                     for (i = 0; i < nLength2; i++)
                     {

@@ -91,12 +91,12 @@ namespace TORROVIODataViewer
             }
             if (this.ClientSize.Width == 0 || this.ClientSize.Height == 0)
                 return;
-            int num = this.ClientSize.Width - m_OldClientSize.Width;
-            int num2 = this.ClientSize.Height - m_OldClientSize.Height;
-            this.listView1.Size = new Size(m_szListView.Width + num, m_szListView.Height + num2);
-            this.buttonOK.Location = new Point(m_OldbuttonOK.X + num, m_OldbuttonOK.Y + num2);
-            this.buttonCancel1.Location = new Point(m_OldbuttonCancel1.X + num, m_OldbuttonCancel1.Y + num2);
-            this.ExtraFunctionsBtn.Location = new Point(m_OldExtraFunctionsBtn.X + num, m_OldExtraFunctionsBtn.Y + num2);
+            int nDeltaWidth = this.ClientSize.Width - m_OldClientSize.Width;
+            int nDeltaHeight = this.ClientSize.Height - m_OldClientSize.Height;
+            this.listView1.Size = new Size(m_szListView.Width + nDeltaWidth, m_szListView.Height + nDeltaHeight);
+            this.buttonOK.Location = new Point(m_OldbuttonOK.X + nDeltaWidth, m_OldbuttonOK.Y + nDeltaHeight);
+            this.buttonCancel1.Location = new Point(m_OldbuttonCancel1.X + nDeltaWidth, m_OldbuttonCancel1.Y + nDeltaHeight);
+            this.ExtraFunctionsBtn.Location = new Point(m_OldExtraFunctionsBtn.X + nDeltaWidth, m_OldExtraFunctionsBtn.Y + nDeltaHeight);
         }
     }
 }

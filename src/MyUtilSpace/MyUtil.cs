@@ -883,7 +883,7 @@ namespace MyUtilSpace
                 arrElm[i] = 0;
             }
 
-            int n1Count = (int)objArrList.Count;
+            int n1Count = objArrList.Count;
             if (n1Count == 0)
             {
                 return false;

@@ -122,7 +122,7 @@ namespace MyUtilSpace
 			{
 				m_arrobjSelectedTags[ii] = this.listView1.SelectedItems[ii].Tag;
 				int jj;
-				int nSubCount = this.listView1.SelectedItems[ii].SubItems.Count;;
+				int nSubCount = this.listView1.SelectedItems[ii].SubItems.Count;
 				m_arrArrSelectedRows[ii] = new string[nSubCount];
 				for(jj = 0; jj < nSubCount; ++jj)
 				{

@@ -210,7 +210,7 @@ namespace MyUtilSpace
 
 				byte[] data1 = System.Text.Encoding.ASCII.GetBytes(bytevalues,0,outlength);
 				byte[] data2 = System.Text.Encoding.ASCII.GetBytes(strCheck);
-				webReq.ContentLength = (long) ( data1.Length + data2.Length );
+				webReq.ContentLength = data1.Length + data2.Length;
 				
 				//Send Request
 				Stream  strmRequest = webReq.GetRequestStream();
@@ -364,7 +364,7 @@ namespace MyUtilSpace
 
 				byte[] data1 = System.Text.Encoding.ASCII.GetBytes(bytevalues,0,outlength);
 				byte[] data2 = System.Text.Encoding.ASCII.GetBytes(strCheck);
-				webReq.ContentLength = (long) ( data1.Length + data2.Length );
+				webReq.ContentLength = data1.Length + data2.Length;
 				
 				//Send Request
 				Stream  strmRequest = webReq.GetRequestStream();
@@ -486,7 +486,7 @@ namespace MyUtilSpace
 
 				byte[] data1 = System.Text.Encoding.ASCII.GetBytes(bytevalues,0,outlength);
 				byte[] data2 = System.Text.Encoding.ASCII.GetBytes(strCheck);
-				webReq.ContentLength = (long) ( data1.Length + data2.Length );
+				webReq.ContentLength = data1.Length + data2.Length;
 				
 				//Send Request
 				Stream  strmRequest = webReq.GetRequestStream();
@@ -704,7 +704,7 @@ namespace MyUtilSpace
 
                 byte[] data1 = System.Text.Encoding.ASCII.GetBytes(bytevalues, 0, outlength);
                 byte[] data2 = System.Text.Encoding.ASCII.GetBytes(strCheck);
-                webReq.ContentLength = (long)(data1.Length + data2.Length);
+                webReq.ContentLength = data1.Length + data2.Length;
 
                 //Send Request
                 Stream strmRequest = webReq.GetRequestStream();
@@ -882,7 +882,7 @@ namespace MyUtilSpace
 
 				byte[] sendBytes = System.Text.Encoding.ASCII.GetBytes(szData, 0, nDataLen);
                 byte[] sendBytes2 = System.Text.Encoding.ASCII.GetBytes(strCheck);
-				httpReq.ContentLength = (long) ( sendBytes.Length + sendBytes2.Length );
+				httpReq.ContentLength = sendBytes.Length + sendBytes2.Length;
 				
 				//Send Request
 				Stream  strmRequest = httpReq.GetRequestStream();
@@ -1077,7 +1077,7 @@ namespace MyUtilSpace
 
                 byte[] data1 = System.Text.Encoding.ASCII.GetBytes(bytevalues, 0, outlength);
                 byte[] data2 = System.Text.Encoding.ASCII.GetBytes(strCheck);
-                webReq.ContentLength = (long)(data1.Length + data2.Length);
+                webReq.ContentLength = data1.Length + data2.Length;
 
                 //Send Request
                 Stream strmRequest = webReq.GetRequestStream();
@@ -1200,7 +1200,7 @@ namespace MyUtilSpace
 
                 byte[] data1 = System.Text.Encoding.ASCII.GetBytes(bytevalues, 0, outlength);
                 byte[] data2 = System.Text.Encoding.ASCII.GetBytes(strCheck);
-                webReq.ContentLength = (long)(data1.Length + data2.Length);
+                webReq.ContentLength = data1.Length + data2.Length;
 
                 //Send Request
                 Stream strmRequest = webReq.GetRequestStream();
